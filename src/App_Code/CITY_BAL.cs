@@ -1,0 +1,10 @@
+using System.Web;
+
+public class CITY_BAL
+{
+    public CITY_BAL()
+    {
+
+    }
+    public string citynm { get; set; }
+}

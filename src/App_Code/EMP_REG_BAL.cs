@@ -1,0 +1,9 @@
+using System.Web;
+
+public class EMP_REG_BAL : REG_BAL
+{
+    public EMP_REG_BAL()
+    {
+
+    }
+}
