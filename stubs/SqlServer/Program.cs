@@ -36,8 +36,8 @@ static class Session
                 {
                     if (type == 0x12) reply.Write(new byte[] { 0x01, 0, 6, 0, 1, 0xFF, 0x02 }); // ENCRYPTION: not supported
                     else if (type == 0x10) pg = Login(body, reply);
-                    else if (type == 0x01) Execute(pg!, Encoding.Unicode.GetString(body, AllHeaders(body), body.Length - AllHeaders(body)), new(), reply);
-                    else if (type == 0x03) Rpc(pg!, new BinaryReader(new MemoryStream(body, AllHeaders(body), body.Length - AllHeaders(body)), Encoding.Unicode), reply);
+                    else if (type == 0x01) Execute(pg!, Encoding.Unicode.GetString(AfterAllHeaders(body)), new(), reply);
+                    else if (type == 0x03) Rpc(pg!, new BinaryReader(new MemoryStream(AfterAllHeaders(body)), Encoding.Unicode), reply);
                 }
                 catch (NpgsqlException e)
                 {
@@ -70,17 +70,19 @@ static class Session
 
     static void WriteMessage(Stream stream, byte[] data)
     {
-        for (int offset = 0, size; offset < data.Length || offset == 0; offset += size)
+        var offset = 0;
+        do
         {
-            size = Math.Min(4088, data.Length - offset);
+            var size = Math.Min(4088, data.Length - offset);
             var last = offset + size == data.Length;
             stream.Write(new byte[] { 0x04, (byte)(last ? 1 : 0), (byte)((size + 8) >> 8), (byte)(size + 8), 0, 0, 1, 0 });
             stream.Write(data, offset, size);
-            if (last) break;
-        }
+            offset += size;
+        } while (offset < data.Length);
     }
 
-    static int AllHeaders(byte[] body) => BitConverter.ToInt32(body, 0);
+    // Batch and RPC requests start with ALL_HEADERS, whose first u32 is its total length.
+    static byte[] AfterAllHeaders(byte[] body) => body[BitConverter.ToInt32(body, 0)..];
 
     static NpgsqlConnection Login(byte[] body, BinaryWriter reply)
     {
