@@ -4,6 +4,7 @@ using System.Web;
 using System.Data.SqlClient;
 using System.Data;
 using System.Configuration;
+using System.Security.Cryptography;
 
 public class DAL
 {
@@ -16,6 +17,25 @@ public class DAL
 		con = new SqlConnection(ConfigurationManager.ConnectionStrings["cnstr"].ToString());
 
 	}
+    // A password is stored as base64 of a random 16-byte salt followed by 20 bytes of PBKDF2-SHA256 of
+    // the password with that salt. Given a stored one, its salt is used: an equal result means the same password.
+    static string hashpass(string pass, string stored = null)
+    {
+        byte[] salt = stored == null ? randombytes(16) : Convert.FromBase64String(stored).Take(16).ToArray();
+        using (var kdf = new Rfc2898DeriveBytes(pass ?? "", salt, 10000, HashAlgorithmName.SHA256))
+        {
+            return Convert.ToBase64String(salt.Concat(kdf.GetBytes(20)).ToArray());
+        }
+    }
+    static byte[] randombytes(int n)
+    {
+        byte[] b = new byte[n];
+        using (var rng = RandomNumberGenerator.Create())
+        {
+            rng.GetBytes(b);
+        }
+        return b;
+    }
     public void register(REG_BAL b)
     {
         cmd = new SqlCommand("insert into Registration(reg_fname,reg_lname,reg_age,reg_uname,reg_pass,reg_email,reg_add,reg_pin,reg_cityid,reg_cno,reg_date) values(@fnm,@lnm,@age,@unm,@pass,@email,@add,@pin,@cid,@cno,@date)",con);
@@ -23,7 +43,7 @@ public class DAL
         cmd.Parameters.AddWithValue("@lnm", b.reg_lname);
         cmd.Parameters.AddWithValue("@age", b.reg_age);
         cmd.Parameters.AddWithValue("@unm", b.reg_uname);
-        cmd.Parameters.AddWithValue("@pass", b.reg_pass);
+        cmd.Parameters.AddWithValue("@pass", hashpass(b.reg_pass));
         cmd.Parameters.AddWithValue("@email", b.reg_email);
         cmd.Parameters.AddWithValue("@add", b.reg_add);
         cmd.Parameters.AddWithValue("@pin", b.reg_pin);
@@ -109,7 +129,7 @@ public class DAL
         cmd.Parameters.AddWithValue("@lnm", b.reg_lname);
         cmd.Parameters.AddWithValue("@age", b.reg_age);
         cmd.Parameters.AddWithValue("@unm", b.reg_uname);
-        cmd.Parameters.AddWithValue("@pass", b.reg_pass);
+        cmd.Parameters.AddWithValue("@pass", hashpass(b.reg_pass));
         cmd.Parameters.AddWithValue("@email", b.reg_email);
         cmd.Parameters.AddWithValue("@add", b.reg_add);
         cmd.Parameters.AddWithValue("@pin", b.reg_pin);
@@ -219,7 +239,7 @@ public class DAL
         if (dt.Rows.Count > 0)
         {
             string pass = dt.Rows[0]["reg_pass"].ToString();
-            if(strpass==pass)
+            if(hashpass(strpass, pass)==pass)
             {
                 s = "welcome  " + dt.Rows[0]["reg_uname"].ToString();
             }
@@ -245,7 +265,7 @@ public class DAL
         if (dt.Rows.Count > 0)
         {
             string pass = dt.Rows[0]["reg_pass"].ToString();
-            if (strpass == pass)
+            if (hashpass(strpass, pass) == pass)
             {
                 s = "welcome  " + dt.Rows[0]["reg_uname"].ToString();
             }
@@ -492,7 +512,7 @@ public class DAL
         da.Fill(dt);
         string s;
         string p = dt.Rows[0]["reg_pass"].ToString();
-        if(p==pass)
+        if(hashpass(pass, p)==p)
         {
             s = "PASSWORD MATCHED";
         }
@@ -506,7 +526,7 @@ public class DAL
     {
         string s;
         cmd = new SqlCommand("update Registration set reg_pass=@pass where reg_uname=@unm",con);
-        cmd.Parameters.AddWithValue("@pass", pass ?? "");
+        cmd.Parameters.AddWithValue("@pass", hashpass(pass));
         cmd.Parameters.AddWithValue("@unm", unm ?? "");
         con.Open();
         cmd.ExecuteNonQuery();
@@ -549,7 +569,7 @@ public class DAL
         da.Fill(dt);
         string s;
         string p = dt.Rows[0]["reg_pass"].ToString();
-        if (p == pass)
+        if (hashpass(pass, p) == p)
         {
             s = "PASSWORD MATCHED";
         }
@@ -563,7 +583,7 @@ public class DAL
     {
         string s;
         cmd = new SqlCommand("update Emp_Registration set reg_pass=@pass where reg_uname=@unm", con);
-        cmd.Parameters.AddWithValue("@pass", pass ?? "");
+        cmd.Parameters.AddWithValue("@pass", hashpass(pass));
         cmd.Parameters.AddWithValue("@unm", unm ?? "");
         con.Open();
         cmd.ExecuteNonQuery();
@@ -754,7 +774,7 @@ public class DAL
     }
     public string forgetpass(string email)
     {
-        da = new SqlDataAdapter("select reg_pass from Registration where reg_email=@email",con);
+        da = new SqlDataAdapter("select reg_uname from Registration where reg_email=@email",con);
         da.SelectCommand.Parameters.AddWithValue("@email", email ?? "");
         dt = new DataTable();
         da.Fill(dt);
@@ -766,13 +786,15 @@ public class DAL
         }
         else
         {
-            s = dt.Rows[0]["reg_pass"].ToString();
+            // A stored password is only its hash: the account gets a new random one, and that is returned.
+            s = Convert.ToBase64String(randombytes(9));
+            svpass(dt.Rows[0]["reg_uname"].ToString(), s);
         }
         return s;
     }
     public string empforgetpass(string email)
     {
-        da = new SqlDataAdapter("select reg_pass from Emp_Registration where reg_email=@email", con);
+        da = new SqlDataAdapter("select reg_uname from Emp_Registration where reg_email=@email", con);
         da.SelectCommand.Parameters.AddWithValue("@email", email ?? "");
         dt = new DataTable();
         da.Fill(dt);
@@ -784,7 +806,8 @@ public class DAL
         }
         else
         {
-            s = dt.Rows[0]["reg_pass"].ToString();
+            s = Convert.ToBase64String(randombytes(9));
+            cesvpass(dt.Rows[0]["reg_uname"].ToString(), s);
         }
         return s;
     }

@@ -58,6 +58,7 @@ public class DalTests
         Assert.Equal(unm, dal.uniqueuser(unm));
         Assert.Equal(unm + "@example.com", dal.uniquemail(unm + "@example.com"));
         dal.register(Person<REG_BAL>(unm));
+        Assert.NotEqual("pw1", dal.userprofile(unm).Rows[0]["reg_pass"]);
         Assert.Equal("*Username Already Exists!!", dal.uniqueuser(unm));
         Assert.Equal("*Email Already Exists!!", dal.uniquemail(unm + "@example.com"));
     }
@@ -70,6 +71,7 @@ public class DalTests
         Assert.Equal(unm, dal.uniqueemp(unm));
         Assert.Equal(unm + "@example.com", dal.uniqueempemail(unm + "@example.com"));
         dal.emp_register(Person<EMP_REG_BAL>(unm));
+        Assert.NotEqual("pw1", dal.Ceprofile(unm).Rows[0]["reg_pass"]);
         Assert.Equal("*Username Already Exists!!", dal.uniqueemp(unm));
         Assert.Equal("*Email Already Exists!!", dal.uniqueempemail(unm + "@example.com"));
     }
@@ -233,6 +235,7 @@ public class DalTests
         Assert.Equal("INCORRECT PASSWORD ; PLEASE TRY AGAIN", dal.cmppass(unm, "wrong"));
         Assert.Equal("PASSWORD MATCHED", dal.cmppass(unm, "pw1"));
         Assert.Equal("PASSWORD CHANGED", dal.svpass(unm, "pw2"));
+        Assert.NotEqual("pw2", dal.userprofile(unm).Rows[0]["reg_pass"]);
         Assert.Equal("welcome  " + unm, dal.login(unm, "pw2"));
     }
 
@@ -253,6 +256,7 @@ public class DalTests
         Assert.Equal("INCORRECT PASSWORD ; PLEASE TRY AGAIN", dal.cecmppass(unm, "wrong"));
         Assert.Equal("PASSWORD MATCHED", dal.cecmppass(unm, "pw1"));
         Assert.Equal("PASSWORD CHANGED", dal.cesvpass(unm, "pw2"));
+        Assert.NotEqual("pw2", dal.Ceprofile(unm).Rows[0]["reg_pass"]);
         Assert.Equal("welcome  " + unm, dal.emp_login(unm, "pw2"));
     }
 
@@ -264,13 +268,17 @@ public class DalTests
     }
 
     [Fact]
-    public void ForgottenPasswordIsFoundByEmail()
+    public void ForgottenPasswordIsReplacedByANewOne()
     {
         string res = Unique("res"), emp = Unique("emp");
         dal.register(Person<REG_BAL>(res));
         dal.emp_register(Person<EMP_REG_BAL>(emp));
-        Assert.Equal("pw1", dal.forgetpass(res + "@example.com"));
-        Assert.Equal("pw1", dal.empforgetpass(emp + "@example.com"));
+        string pass = dal.forgetpass(res + "@example.com"), emppass = dal.empforgetpass(emp + "@example.com");
+        Assert.NotEqual("pw1", pass);
+        Assert.Equal("welcome  " + res, dal.login(res, pass));
+        Assert.Equal("INVALID PASSWORD ", dal.login(res, "pw1"));
+        Assert.NotEqual("pw1", emppass);
+        Assert.Equal("welcome  " + emp, dal.emp_login(emp, emppass));
         Assert.Equal("No Match Found.!!", dal.forgetpass(Unique("x") + "@example.com"));
         Assert.Equal("No Match Found.!!", dal.empforgetpass(Unique("x") + "@example.com"));
     }
